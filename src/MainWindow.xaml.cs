@@ -24,12 +24,24 @@ namespace FlipController
 
         WifiPowerServer.WifiPowerServerClient wifiPowerServer;
 
+        /// <summary>
+        /// Resume runs on a WMI thread while the other syncs run on the UI thread, so SetWifiPower
+        /// takes this lock to create one client and make one call at a time.
+        /// </summary>
+        readonly object _wifiPowerLock = new object();
+
         #region GWL
         const int GWL_EXSTYLE = -20;
         const int WS_EX_TOOLWINDOW = 0x0080;
 
         /// <summary>
-        /// Value of wParam that WndProc treats as a flip notification; any other value is ignored.
+        /// Messages below WM_USER are the system's own, so none of them is a flip notification.
+        /// </summary>
+        const int WM_USER = 0x0400;
+
+        /// <summary>
+        /// Value of wParam that WndProc treats as a flip notification in a message from WM_USER
+        /// up; any other value is ignored.
         /// </summary>
         const int _LORRATEC_Sensor_Change = 250;
         const int _screenLock = 57;
@@ -242,7 +254,8 @@ namespace FlipController
                 // Replaces the whole extended style with the tool-window bit, which keeps the
                 // hidden window out of Alt+Tab.
                 SetWindowLong(handle, GWL_EXSTYLE, WS_EX_TOOLWINDOW);
-                // The hook sees every message to this window; WndProc filters by wParam alone.
+                // The hook sees every message to this window; WndProc skips the system's own
+                // messages and filters the rest by wParam.
                 System.Windows.Interop.HwndSource.FromHwnd(handle).AddHook(new System.Windows.Interop.HwndSourceHook(WndProc));
 
                 // A sensor arriving later, for example after resume, triggers another sync.
@@ -265,6 +278,7 @@ namespace FlipController
         public void SetWifiPower(bool setLow)
         {
             if (StaticTools.Tools.SupportWifiPowerChange())
+            lock (_wifiPowerLock)
             {
                 StaticTools.Tools.ShowLog("SetWifiPower start", Process.GetCurrentProcess().SessionId.ToString());
 
@@ -352,7 +366,7 @@ namespace FlipController
                 int value = wParam.ToInt32();
                 switch (value)
                 {
-                    case _LORRATEC_Sensor_Change:
+                    case _LORRATEC_Sensor_Change when msg >= WM_USER:
                         StaticTools.Tools.ShowLog("_LORRATEC_Sensor_Change start", Process.GetCurrentProcess().SessionId.ToString());
 
                         bool isFlipOver = StaticTools.Tools.IsFlipOver();
