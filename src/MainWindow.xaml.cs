@@ -332,7 +332,7 @@ namespace FlipController
         {
             // Sensor events arrive off the UI thread; Invoke moves the work onto it and waits for
             // it.
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 StaticTools.Tools.ShowLog("SensorEnterHandler start", Process.GetCurrentProcess().SessionId.ToString());
 
@@ -354,7 +354,7 @@ namespace FlipController
                 }
 
                 StaticTools.Tools.ShowLog("SensorEnterHandler end", Process.GetCurrentProcess().SessionId.ToString());
-            }));
+            });
         }
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
@@ -363,8 +363,7 @@ namespace FlipController
             {
                 // ToInt32 throws on a 64-bit wParam outside the Int32 range; the catch below logs
                 // it.
-                int value = wParam.ToInt32();
-                switch (value)
+                switch (wParam.ToInt32())
                 {
                     case _LORRATEC_Sensor_Change when msg >= WM_USER:
                         StaticTools.Tools.ShowLog("_LORRATEC_Sensor_Change start", Process.GetCurrentProcess().SessionId.ToString());
